@@ -1,7 +1,6 @@
 using System;
 
 using PowerTrackMobile.ViewModels;
-using PowerTrackMobile.Models.Accounts;
 using PowerTrackMobile.Models;
 using PowerTrackMobile.Utilities;
 

@@ -4,6 +4,7 @@ using PowerTrackMobile.Models;
 using System.Collections.ObjectModel;
 using PowerTrackMobile.Services;
 using PowerTrackMobile.Localization;
+using MenuItem = PowerTrackMobile.Models.MenuItem;
 
 namespace PowerTrackMobile.ViewModels
 {

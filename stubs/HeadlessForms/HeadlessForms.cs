@@ -1,0 +1,134 @@
+// Stand-in for a Xamarin.Forms platform (Forms.Init of a Droid or iOS head): no Xamarin.Forms
+// platform is served for this machine, so this headless device lets the real pages run without a
+// screen. It renders nothing; it runs actions and timers, reads URIs and gives plain sizes.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace HeadlessForms
+{
+    /// <summary>
+    /// Sets up Xamarin.Forms for a headless device, as a platform's Forms.Init would.
+    /// </summary>
+    public static class Forms
+    {
+        /// <summary>
+        /// The size the device reports for its screen, in device-independent units.
+        /// </summary>
+        public static readonly Size ScreenSize = new Size(360, 640);
+
+        public static void Init()
+        {
+            Device.Info = new HeadlessDeviceInfo();
+            Device.PlatformServices = new HeadlessPlatformServices();
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.Register<ISystemResourcesProvider, HeadlessResourcesProvider>();
+        }
+    }
+
+    class HeadlessDeviceInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => Forms.ScreenSize;
+        public override Size ScaledScreenSize => Forms.ScreenSize;
+        public override double ScalingFactor => 1;
+    }
+
+    class HeadlessResourcesProvider : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+    }
+
+    class HeadlessTicker : Ticker
+    {
+        Timer _timer;
+
+        protected override void EnableTimer()
+        {
+            _timer = new Timer(_ => SendSignals(), null, 16, 16);
+        }
+
+        protected override void DisableTimer()
+        {
+            _timer?.Dispose();
+            _timer = null;
+        }
+    }
+
+    class HeadlessPlatformServices : IPlatformServices
+    {
+        static readonly HttpClient Http = new HttpClient();
+
+        public bool IsInvokeRequired => false;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public string RuntimePlatform => Device.Android;
+
+        public void BeginInvokeOnMainThread(Action action) => action();
+
+        public Ticker CreateTicker() => new HeadlessTicker();
+
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+
+        public string GetHash(string input) => GetMD5Hash(input);
+
+        public string GetMD5Hash(string input)
+        {
+            using (var md5 = MD5.Create())
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(input))).Replace("-", "");
+        }
+
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro: return 10;
+                case NamedSize.Small: return 12;
+                case NamedSize.Medium: return 16;
+                case NamedSize.Large: return 20;
+                default: return 14;
+            }
+        }
+
+        public Color GetNamedColor(string name) => Color.Default;
+
+        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            var response = await Http.GetAsync(uri, cancellationToken);
+            return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync() : null;
+        }
+
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+
+        public void OpenUriAction(Uri uri) { }
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                if (!callback())
+                    timer.Dispose();
+            }, null, interval, interval);
+        }
+
+        public void QuitApplication() { }
+
+        /// <summary>
+        /// A plain size: one line of text, or a fixed box, within the given constraints.
+        /// </summary>
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
+        {
+            var width = Math.Min(100, widthConstraint);
+            var height = Math.Min(view is Label || view is Button || view is Entry ? 20 : 40, heightConstraint);
+            return new SizeRequest(new Size(width, height));
+        }
+    }
+}

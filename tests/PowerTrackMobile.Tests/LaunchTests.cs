@@ -1,0 +1,59 @@
+using PowerTrackMobile.Utilities;
+using Xunit;
+
+namespace PowerTrackMobile.Tests
+{
+	public class LaunchTests : AppHarness
+	{
+		[Fact]
+		public void FreshStartShowsSignIn()
+		{
+			StartApp();
+
+			Assert.IsType<LoginPage>(App.MainPage);
+			Assert.Equal("Sign in", App.MainPage.Title);
+		}
+
+		[Fact]
+		public void RememberedLoginShowsMainMenu()
+		{
+			Settings.AppVersionNumber = Global.ForceUpdateVersion;
+			Settings.StayLoggedIn = true;
+			Settings.Password = "secret";
+
+			StartApp();
+
+			Assert.IsType<MainPage>(App.MainPage);
+			Assert.IsType<SiteListPage>(Shown);
+		}
+
+		[Fact]
+		public void OutdatedVersionForgetsPassword()
+		{
+			Settings.AppVersionNumber = Global.ForceUpdateVersion - 0.1;
+			Settings.StayLoggedIn = true;
+			Settings.Password = "secret";
+
+			StartApp();
+
+			Assert.IsType<LoginPage>(App.MainPage);
+			Assert.Equal(string.Empty, Settings.Password);
+			Assert.Equal(Global.ForceUpdateVersion, Settings.AppVersionNumber);
+		}
+
+		[Fact]
+		public void SleepWithoutStayLoggedInReturnsToSignIn()
+		{
+			StartApp();
+			// Signed in without "stay logged in", as LoginPage leaves it.
+			Settings.Password = "secret";
+			App.MainPage = new MainPage();
+
+			App.SendSleep();
+			Assert.Equal(string.Empty, Settings.Password);
+			App.SendResume();
+
+			Assert.IsType<LoginPage>(App.MainPage);
+		}
+	}
+}
