@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using PowerTrackMobile.Headless;
+using PowerTrackMobile.Utilities;
 using Xamarin.Forms;
 using Xunit;
 
@@ -10,7 +13,8 @@ using Xunit;
 namespace PowerTrackMobile.Tests
 {
 	/// <summary>
-	/// Starts the app as the head does, with its settings in a file of this test's own.
+	/// Starts the stand-in server on a free loopback port and the app as the head does, with the
+	/// app's settings in a file of this test's own, pointed at that server.
 	/// </summary>
 	public abstract class AppHarness : IDisposable
 	{
@@ -19,7 +23,21 @@ namespace PowerTrackMobile.Tests
 		protected AppHarness()
 		{
 			Environment.SetEnvironmentVariable("PLUGIN_SETTINGS_FILE", settingsFile);
+			Environment.SetEnvironmentVariable("MIXPANEL_API_URL", null);
+
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			Server = new PowerTrackServer.Server(port);
+			Server.Start();
+			TestServer = new ServerInfo("Test", Server.BaseAddress);
+			Settings.Server = TestServer;
 		}
+
+		protected PowerTrackServer.Server Server { get; }
+
+		protected ServerInfo TestServer { get; }
 
 		protected App App { get; private set; }
 
@@ -33,6 +51,25 @@ namespace PowerTrackMobile.Tests
 		/// The page the user sees now.
 		/// </summary>
 		protected Page Shown => Program.ShownPage(App.MainPage);
+
+		/// <summary>
+		/// Starts the app and signs in on its LoginPage as a user would.
+		/// </summary>
+		protected MainPage SignIn(string username = "demo", string password = "solar123", bool stayLoggedIn = false)
+		{
+			StartApp();
+			return SignInOn((LoginPage)App.MainPage, username, password, stayLoggedIn);
+		}
+
+		protected MainPage SignInOn(LoginPage login, string username = "demo", string password = "solar123", bool stayLoggedIn = false)
+		{
+			login.FindByName<Entry>("UsernameEntry").Text = username;
+			login.FindByName<Entry>("PasswordEntry").Text = password;
+			login.FindByName<Switch>("StayLoggedInSwitch").IsToggled = stayLoggedIn;
+			login.FindByName<Button>("LoginButton").SendClicked();
+			WaitFor(() => App.MainPage is MainPage, "the main page");
+			return (MainPage)App.MainPage;
+		}
 
 		/// <summary>
 		/// Waits up to ten seconds for a condition that the app reaches asynchronously.
@@ -50,6 +87,8 @@ namespace PowerTrackMobile.Tests
 
 		public virtual void Dispose()
 		{
+			Server.Dispose();
+			Environment.SetEnvironmentVariable("MIXPANEL_API_URL", null);
 			File.Delete(settingsFile);
 		}
 	}

@@ -44,10 +44,7 @@ namespace PowerTrackMobile.Tests
 		[Fact]
 		public void SleepWithoutStayLoggedInReturnsToSignIn()
 		{
-			StartApp();
-			// Signed in without "stay logged in", as LoginPage leaves it.
-			Settings.Password = "secret";
-			App.MainPage = new MainPage();
+			SignIn(stayLoggedIn: false);
 
 			App.SendSleep();
 			Assert.Equal(string.Empty, Settings.Password);
