@@ -28,6 +28,7 @@ namespace PowerTrackMobile
         public ChartSelectPage(string SiteID)
         {
             InitializeComponent();
+            this.SiteID = SiteID;
             this.BindingContext = new DeviceListViewModel(SiteID);
         }
 	

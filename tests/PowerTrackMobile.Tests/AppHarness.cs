@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -69,6 +71,46 @@ namespace PowerTrackMobile.Tests
 			login.FindByName<Button>("LoginButton").SendClicked();
 			WaitFor(() => App.MainPage is MainPage, "the main page");
 			return (MainPage)App.MainPage;
+		}
+
+		/// <summary>
+		/// Signs in and taps a site in the site list, as a user opens it.
+		/// </summary>
+		protected SitePage OpenSite(string siteName = "Abbott Farm")
+		{
+			var main = SignIn();
+			var list = (SiteListPage)Shown;
+			var view = list.FindByName<ListView>("SitesList");
+			WaitFor(() => view.TemplatedItems.Count > 0, "the sites");
+			for (int group = 0; group < view.TemplatedItems.Count; group++)
+			{
+				var items = Group(view, group);
+				for (int index = 0; index < items.Count; index++)
+					if (Texts(items[index]).Contains(siteName))
+						view.NotifyRowTapped(group, index, items[index]);
+			}
+			return (SitePage)((NavigationPage)main.Detail).CurrentPage;
+		}
+
+		/// <summary>
+		/// The cells of one group of a grouped list.
+		/// </summary>
+		protected static ITemplatedItemsList<Cell> Group(ListView view, int group)
+		{
+			return ((ITemplatedItemsList<Cell>)view.TemplatedItems).GetGroup(group);
+		}
+
+		/// <summary>
+		/// The texts of every label in an element, in order.
+		/// </summary>
+		protected static List<string> Texts(Element element)
+		{
+			var texts = new List<string>();
+			if (element is Label label)
+				texts.Add(label.Text);
+			foreach (var child in ((IElementController)element).LogicalChildren)
+				texts.AddRange(Texts(child));
+			return texts;
 		}
 
 		/// <summary>
