@@ -88,7 +88,7 @@
  			button.BackgroundColor = (Color)Application.Current.Resources["AccentColor"];
   		}
  
- 		void CalendarTapped(object sender, TappedEventArgs e)
+ 		void CalendarTapped(object sender, EventArgs e)
    		{
             Global.MixpanelClient.TrackAsync("Chart Calendar Tapped", new
             {

@@ -101,16 +101,24 @@ namespace PowerTrackMobile.Tests
 		}
 
 		/// <summary>
+		/// Every element of a type in an element and what it holds, in order.
+		/// </summary>
+		protected static List<T> All<T>(Element element) where T : Element
+		{
+			var found = new List<T>();
+			if (element is T match)
+				found.Add(match);
+			foreach (var child in ((IElementController)element).LogicalChildren)
+				found.AddRange(All<T>(child));
+			return found;
+		}
+
+		/// <summary>
 		/// The texts of every label in an element, in order.
 		/// </summary>
 		protected static List<string> Texts(Element element)
 		{
-			var texts = new List<string>();
-			if (element is Label label)
-				texts.Add(label.Text);
-			foreach (var child in ((IElementController)element).LogicalChildren)
-				texts.AddRange(Texts(child));
-			return texts;
+			return All<Label>(element).Select(label => label.Text).ToList();
 		}
 
 		/// <summary>
