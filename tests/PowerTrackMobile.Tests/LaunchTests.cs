@@ -1,3 +1,5 @@
+using System.Globalization;
+using PowerTrackMobile.Localization;
 using PowerTrackMobile.Utilities;
 using Xunit;
 
@@ -51,6 +53,25 @@ namespace PowerTrackMobile.Tests
 			App.SendResume();
 
 			Assert.IsType<LoginPage>(App.MainPage);
+		}
+
+		[Fact]
+		public void StartAndResumeApplySavedLocale()
+		{
+			Settings.Locale = new CultureInfo("es-ES");
+			AppResources.Culture = null;
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+
+			StartApp();
+
+			Assert.Equal("es-ES", AppResources.Culture.Name);
+			Assert.Equal("es-ES", CultureInfo.CurrentCulture.Name);
+			Assert.Equal("Menú", new MenuPage().Title);
+
+			AppResources.Culture = null;
+			App.SendSleep();
+			App.SendResume();
+			Assert.Equal("es-ES", AppResources.Culture.Name);
 		}
 	}
 }
