@@ -22,11 +22,19 @@ namespace PowerTrackMobile.Headless
 		}
 
 		/// <summary>
+		/// Sets up the stand-in device, so that this head's services are found.
+		/// </summary>
+		public static void Init()
+		{
+			HeadlessForms.Forms.Init();
+		}
+
+		/// <summary>
 		/// Starts the app on the stand-in device and lays its page out at a phone's size.
 		/// </summary>
 		public static App Start()
 		{
-			HeadlessForms.Forms.Init();
+			Init();
 			var app = new App();
 			app.SendStart();
 			app.MainPage.Layout(new Rectangle(Point.Zero, HeadlessForms.Forms.ScreenSize));

@@ -16,9 +16,7 @@ namespace Mixpanel
     public enum MixpanelPropertyNameFormat
     {
         None,
-        SentenceCase,
-        TitleCase,
-        LowerCase
+        TitleCase
     }
 
     public class MixpanelConfig
@@ -100,13 +98,12 @@ namespace Mixpanel
         }
 
         /// <summary>
-        /// Splits a name into words at underscores and case changes ("UTCLastLogin" gives "UTC",
-        /// "Last", "Login") and joins them as the configured format says.
+        /// In title case, splits a name into words at underscores and case changes and
+        /// capitalizes each: "Menu_Item" gives "Menu Item", "UTCLastLogin" gives "UTC Last Login".
         /// </summary>
         static string FormatName(string name)
         {
-            var format = MixpanelConfig.Global.MixpanelPropertyNameFormat;
-            if (format == MixpanelPropertyNameFormat.None)
+            if (MixpanelConfig.Global.MixpanelPropertyNameFormat != MixpanelPropertyNameFormat.TitleCase)
                 return name;
 
             var words = new List<string>();
@@ -116,28 +113,16 @@ namespace Mixpanel
                 char c = name[i];
                 bool startsWord = char.IsUpper(c) && word.Length > 0 &&
                     (char.IsLower(name[i - 1]) || (i + 1 < name.Length && char.IsLower(name[i + 1])));
-                if (c == '_' || c == ' ' || startsWord)
+                if ((c == '_' || startsWord) && word.Length > 0)
                 {
-                    if (word.Length > 0)
-                        words.Add(word.ToString());
+                    words.Add(word.ToString());
                     word.Clear();
-                    if (c == '_' || c == ' ')
-                        continue;
                 }
-                word.Append(c);
+                if (c != '_')
+                    word.Append(word.Length == 0 ? char.ToUpperInvariant(c) : c);
             }
             if (word.Length > 0)
                 words.Add(word.ToString());
-
-            for (int i = 0; i < words.Count; i++)
-            {
-                var w = words[i];
-                bool acronym = w.Length > 1 && w.ToUpperInvariant() == w;
-                if (format == MixpanelPropertyNameFormat.LowerCase || (format == MixpanelPropertyNameFormat.SentenceCase && i > 0 && !acronym))
-                    words[i] = w.ToLowerInvariant();
-                else if (!acronym)
-                    words[i] = char.ToUpperInvariant(w[0]) + w.Substring(1).ToLowerInvariant();
-            }
             return string.Join(" ", words);
         }
     }

@@ -26,6 +26,8 @@ namespace PowerTrackMobile.Tests
 		{
 			Environment.SetEnvironmentVariable("PLUGIN_SETTINGS_FILE", settingsFile);
 			Environment.SetEnvironmentVariable("MIXPANEL_API_URL", null);
+			// Settings need the device, so it is set up before a test changes them.
+			Program.Init();
 
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
@@ -53,6 +55,11 @@ namespace PowerTrackMobile.Tests
 		/// The page the user sees now.
 		/// </summary>
 		protected Page Shown => Program.ShownPage(App.MainPage);
+
+		/// <summary>
+		/// The page last pushed on the main page's navigation stack.
+		/// </summary>
+		protected Page Pushed => ((NavigationPage)((MainPage)App.MainPage).Detail).CurrentPage;
 
 		/// <summary>
 		/// Starts the app and signs in on its LoginPage as a user would.

@@ -13,31 +13,25 @@ namespace PowerTrackMobile.Tests
 {
 	public class ChartTests : AppHarness
 	{
-		SitePage site;
-
-		Page CurrentPage => ((NavigationPage)((MainPage)App.MainPage).Detail).CurrentPage;
-
 		/// <summary>
 		/// Chooses a chart type and a device on the site's chart tab and opens the chart.
 		/// </summary>
 		ChartsViewPage OpenChart(string chartType, string device)
 		{
-			site = OpenSite();
-			var select = (ChartSelectPage)site.Children[2];
+			var select = (ChartSelectPage)OpenSite().Children[2];
 			var charts = select.FindByName<ListView>("ChartsList");
 			WaitFor(() => charts.ItemsSource != null, "the chart types");
 			charts.SelectedItem = ((IEnumerable<DeviceSupportedChartItem>)charts.ItemsSource).First(c => c.TranslatedChartType == chartType);
 			var devices = select.FindByName<ListView>("DevicesList");
 			devices.SelectedItem = ((IEnumerable<DeviceItemViewModel>)devices.ItemsSource).First(d => d.DeviceDescription == device);
 			All<Button>(select).Single().SendClicked();
-			return (ChartsViewPage)CurrentPage;
+			return (ChartsViewPage)Pushed;
 		}
 
 		[Fact]
 		public void ChartSelectionListsTypesOnceAndDevicesOfChosenType()
 		{
-			site = OpenSite();
-			var select = (ChartSelectPage)site.Children[2];
+			var select = (ChartSelectPage)OpenSite().Children[2];
 			var charts = select.FindByName<ListView>("ChartsList");
 			WaitFor(() => charts.ItemsSource != null, "the chart types");
 			Assert.Equal(new[] { "Production", "Irradiance" }, ((IEnumerable<DeviceSupportedChartItem>)charts.ItemsSource).Select(c => c.TranslatedChartType));
@@ -49,7 +43,7 @@ namespace PowerTrackMobile.Tests
 			devices.SelectedItem = ((IEnumerable<DeviceItemViewModel>)devices.ItemsSource).First();
 			All<Button>(select).Single().SendClicked();
 
-			var page = Assert.IsType<ChartsViewPage>(CurrentPage);
+			var page = Assert.IsType<ChartsViewPage>(Pushed);
 			Assert.Equal("Production", page.Title);
 			var plot = Shows(page, p => true);
 			Assert.Equal("Production", plot.Series[0].Title);

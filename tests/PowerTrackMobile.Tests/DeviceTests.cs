@@ -10,13 +10,11 @@ namespace PowerTrackMobile.Tests
 {
 	public class DeviceTests : AppHarness
 	{
-		SitePage site;
 		ListView devices;
 
 		ListView OpenDeviceList()
 		{
-			site = OpenSite();
-			devices = All<ListView>(site.Children[1]).Single();
+			devices = All<ListView>(OpenSite().Children[1]).Single();
 			WaitFor(() => devices.TemplatedItems.Count == 4, "the devices");
 			return devices;
 		}
@@ -25,8 +23,6 @@ namespace PowerTrackMobile.Tests
 		{
 			return Enumerable.Range(0, devices.TemplatedItems.Count).First(i => Texts(devices.TemplatedItems[i])[0] == device);
 		}
-
-		Page CurrentPage => ((NavigationPage)((MainPage)App.MainPage).Detail).CurrentPage;
 
 		[Fact]
 		public void DeviceListShowsReportAgeAndAlertCountAndRefreshes()
@@ -49,7 +45,7 @@ namespace PowerTrackMobile.Tests
 			OpenDeviceList();
 			devices.NotifyRowTapped(IndexOf("Inverter 1"), devices.TemplatedItems[IndexOf("Inverter 1")]);
 
-			var info = Assert.IsType<DeviceInfoPage>(CurrentPage);
+			var info = Assert.IsType<DeviceInfoPage>(Pushed);
 			Assert.Equal("Inverter 1", info.Title);
 			var config = info.FindByName<TableSection>("DeviceConfigSection");
 			var settings = info.FindByName<TableSection>("DeviceSettingsSection");
@@ -75,7 +71,7 @@ namespace PowerTrackMobile.Tests
 			WaitFor(() => config.Count == 3 && config[0] != firstConfigCell, "the refreshed details");
 
 			All<Button>(info)[0].SendClicked();
-			var chart = Assert.IsType<ChartsViewPage>(CurrentPage);
+			var chart = Assert.IsType<ChartsViewPage>(Pushed);
 			Assert.Equal("Production", chart.Title);
 			Assert.Equal("Production", ((ChartViewModel)chart.BindingContext).ChartType);
 		}
@@ -85,7 +81,7 @@ namespace PowerTrackMobile.Tests
 		{
 			OpenDeviceList();
 			devices.NotifyRowTapped(IndexOf("Site Camera"), devices.TemplatedItems[IndexOf("Site Camera")]);
-			var info = (DeviceInfoPage)CurrentPage;
+			var info = (DeviceInfoPage)Pushed;
 			info.Layout(new Rectangle(0, 0, 360, 640));
 			var images = info.FindByName<TableSection>("DeviceImagesSection");
 			var viewModel = (DeviceInfoViewModel)info.BindingContext;
@@ -110,12 +106,12 @@ namespace PowerTrackMobile.Tests
 			Func<string, TapGestureRecognizer> alertIcon = device => (TapGestureRecognizer)All<Image>(((ViewCell)devices.TemplatedItems[IndexOf(device)]).View)[1].GestureRecognizers[0];
 
 			alertIcon("Site Camera").SendTapped(null);
-			var none = Assert.IsType<AlertListPage>(CurrentPage);
+			var none = Assert.IsType<AlertListPage>(Pushed);
 			Assert.Equal("No alerts", none.Children.Single().Title);
-			CurrentPage.Navigation.PopAsync();
+			Pushed.Navigation.PopAsync();
 
 			alertIcon("Inverter 1").SendTapped(null);
-			var alerts = Assert.IsType<AlertListPage>(CurrentPage);
+			var alerts = Assert.IsType<AlertListPage>(Pushed);
 			Assert.Equal("Inverter 1", alerts.Title);
 			Assert.Equal(2, alerts.Children.Count);
 			var page = (AlertPage)alerts.Children[0];
@@ -133,7 +129,7 @@ namespace PowerTrackMobile.Tests
 			save.SendClicked();
 			WaitFor(() => save.IsEnabled, "the save");
 
-			CurrentPage.Navigation.PopAsync();
+			Pushed.Navigation.PopAsync();
 			var before = devices.ItemsSource;
 			devices.BeginRefresh();
 			WaitFor(() => devices.ItemsSource != before && !devices.IsRefreshing, "the reloaded devices");
