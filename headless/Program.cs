@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace PowerTrackMobile.Headless
@@ -14,8 +15,16 @@ namespace PowerTrackMobile.Headless
 			var app = Start();
 			Console.WriteLine(ShownPage(app.MainPage).Title);
 
-			while (Console.ReadLine() != null)
+			// The main thread runs the app's loop until the input ends.
+			var input = Task.Run(() =>
 			{
+				while (Console.ReadLine() != null)
+				{
+				}
+			});
+			while (!input.IsCompleted)
+			{
+				HeadlessForms.Forms.Run(TimeSpan.FromMilliseconds(50));
 			}
 
 			app.SendSleep();

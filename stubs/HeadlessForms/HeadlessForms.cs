@@ -1,7 +1,9 @@
 // Stand-in for a Xamarin.Forms platform (Forms.Init of a Droid or iOS head): no Xamarin.Forms
 // platform is served for this machine, so this headless device lets the real pages run without a
-// screen. It renders nothing; it runs actions and timers, reads URIs and gives plain sizes.
+// screen. It renders nothing; it runs actions and timers on its main thread's loop, reads URIs
+// and gives plain sizes.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -24,12 +26,71 @@ namespace HeadlessForms
         /// </summary>
         public static readonly Size ScreenSize = new Size(360, 640);
 
+        /// <summary>
+        /// Sets up the device; the calling thread becomes the main thread, where the app's async
+        /// continuations and main-thread actions run one at a time.
+        /// </summary>
         public static void Init()
         {
+            MainThreadContext.Instance.MainThread = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(MainThreadContext.Instance);
             Device.Info = new HeadlessDeviceInfo();
             Device.PlatformServices = new HeadlessPlatformServices();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HeadlessResourcesProvider>();
+        }
+
+        /// <summary>
+        /// Runs the main thread's loop for a while: call it from the thread that called Init.
+        /// </summary>
+        public static void Run(TimeSpan time)
+        {
+            MainThreadContext.Instance.Run(time);
+        }
+    }
+
+    /// <summary>
+    /// Stands in for a device's UI thread: work posted to it (async continuations, main-thread
+    /// actions, timers) waits in a queue until the main thread runs its loop.
+    /// </summary>
+    class MainThreadContext : SynchronizationContext
+    {
+        public static readonly MainThreadContext Instance = new MainThreadContext();
+
+        readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+
+        public Thread MainThread { get; set; }
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            _queue.Add(() => d(state));
+        }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (Thread.CurrentThread == MainThread)
+            {
+                d(state);
+                return;
+            }
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(_ => { try { d(state); } finally { done.Set(); } }, null);
+                done.Wait();
+            }
+        }
+
+        public override SynchronizationContext CreateCopy() => this;
+
+        /// <summary>
+        /// Runs the queued work, and what it queues in turn, for the given time.
+        /// </summary>
+        public void Run(TimeSpan time)
+        {
+            var end = DateTime.UtcNow + time;
+            Action work;
+            while (_queue.TryTake(out work, Math.Max(0, (int)(end - DateTime.UtcNow).TotalMilliseconds)))
+                work();
         }
     }
 
@@ -51,7 +112,7 @@ namespace HeadlessForms
 
         protected override void EnableTimer()
         {
-            _timer = new Timer(_ => SendSignals(), null, 16, 16);
+            _timer = new Timer(_ => Device.BeginInvokeOnMainThread(() => SendSignals()), null, 16, 16);
         }
 
         protected override void DisableTimer()
@@ -95,13 +156,13 @@ namespace HeadlessForms
     {
         static readonly HttpClient Http = new HttpClient();
 
-        public bool IsInvokeRequired => false;
+        public bool IsInvokeRequired => Thread.CurrentThread != MainThreadContext.Instance.MainThread;
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
         public string RuntimePlatform => Device.Android;
 
-        public void BeginInvokeOnMainThread(Action action) => action();
+        public void BeginInvokeOnMainThread(Action action) => MainThreadContext.Instance.Post(_ => action(), null);
 
         public Ticker CreateTicker() => new HeadlessTicker();
 
@@ -142,11 +203,11 @@ namespace HeadlessForms
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ =>
+            timer = new Timer(_ => Device.BeginInvokeOnMainThread(() =>
             {
                 if (!callback())
                     timer.Dispose();
-            }, null, interval, interval);
+            }), null, interval, interval);
         }
 
         public void QuitApplication() { }

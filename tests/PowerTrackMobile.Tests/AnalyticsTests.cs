@@ -1,11 +1,18 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PowerTrackMobile.Tests
 {
 	public class AnalyticsTests : AppHarness
 	{
+		static bool Sent(Task<bool> tracking)
+		{
+			WaitFor(() => tracking.IsCompleted, "the tracking call");
+			return tracking.Result;
+		}
+
 		[Fact]
 		public void TrackedStepReachesServerOnlyWhenConfigured()
 		{
@@ -16,17 +23,17 @@ namespace PowerTrackMobile.Tests
 			try
 			{
 				Environment.SetEnvironmentVariable("MIXPANEL_API_URL", Server.BaseAddress);
-				Assert.True(Global.MixpanelClient.TrackAsync("Menu Item Selected", new { Menu_Item = "Sites", siteID = 101 }).Result);
+				Assert.True(Sent(Global.MixpanelClient.TrackAsync("Menu Item Selected", new { Menu_Item = "Sites", siteID = 101 })));
 				Assert.Contains("analytics /track: {\"event\":\"Menu Item Selected\"", printed.ToString());
 				Assert.Contains("\"Menu Item\":\"Sites\",\"Site ID\":101", printed.ToString());
 
 				// A reply other than "1" does not count as sent.
 				Environment.SetEnvironmentVariable("MIXPANEL_API_URL", Server.BaseAddress + "api");
-				Assert.False(Global.MixpanelClient.TrackAsync("Logout", new { User = "demo" }).Result);
+				Assert.False(Sent(Global.MixpanelClient.TrackAsync("Logout", new { User = "demo" })));
 
 				printed.GetStringBuilder().Clear();
 				Environment.SetEnvironmentVariable("MIXPANEL_API_URL", null);
-				Assert.False(Global.MixpanelClient.TrackAsync("Logout", new { User = "demo" }).Result);
+				Assert.False(Sent(Global.MixpanelClient.TrackAsync("Logout", new { User = "demo" })));
 				Assert.Equal(string.Empty, printed.ToString());
 			}
 			finally

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using PowerTrackMobile.Headless;
 using PowerTrackMobile.Utilities;
 using Xamarin.Forms;
@@ -129,7 +128,7 @@ namespace PowerTrackMobile.Tests
 		}
 
 		/// <summary>
-		/// Waits up to ten seconds for a condition that the app reaches asynchronously.
+		/// Runs the device's main loop, up to ten seconds, until the app reaches a condition.
 		/// </summary>
 		protected static void WaitFor(Func<bool> condition, string what)
 		{
@@ -138,13 +137,16 @@ namespace PowerTrackMobile.Tests
 			{
 				if (DateTime.UtcNow > deadline)
 					throw new TimeoutException("Timed out waiting for " + what);
-				Thread.Sleep(20);
+				HeadlessForms.Forms.Run(TimeSpan.FromMilliseconds(20));
 			}
 		}
 
+		/// <summary>
+		/// The server is left running: pages of this test may still be loading from it, and the
+		/// app, like a device, has no answer to a server that goes away mid-load.
+		/// </summary>
 		public virtual void Dispose()
 		{
-			Server.Dispose();
 			Environment.SetEnvironmentVariable("MIXPANEL_API_URL", null);
 			File.Delete(settingsFile);
 		}

@@ -13,12 +13,15 @@ namespace PowerTrackMobile.Tests
 {
 	public class ChartTests : AppHarness
 	{
+		SitePage site;
+
 		/// <summary>
 		/// Chooses a chart type and a device on the site's chart tab and opens the chart.
 		/// </summary>
 		ChartsViewPage OpenChart(string chartType, string device)
 		{
-			var select = (ChartSelectPage)OpenSite().Children[2];
+			site = OpenSite();
+			var select = (ChartSelectPage)site.Children[2];
 			var charts = select.FindByName<ListView>("ChartsList");
 			WaitFor(() => charts.ItemsSource != null, "the chart types");
 			charts.SelectedItem = ((IEnumerable<DeviceSupportedChartItem>)charts.ItemsSource).First(c => c.TranslatedChartType == chartType);
@@ -129,6 +132,7 @@ namespace PowerTrackMobile.Tests
 			var label = page.FindByName<Label>("LoadFailedLabel");
 			Shows(page, p => true);
 			Assert.False(label.IsVisible);
+			WaitFor(() => site.Children.All(tab => ((BaseViewModel)tab.BindingContext).IsLoaded), "the site's tabs");
 
 			Server.Dispose();
 			page.FindByName<StackLayout>("DurationsBar").Children.Cast<Button>().First().SendClicked();
