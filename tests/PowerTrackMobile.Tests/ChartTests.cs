@@ -108,20 +108,25 @@ namespace PowerTrackMobile.Tests
 			var bar = page.FindByName<StackLayout>("DurationsBar").Children.Cast<Button>().ToList();
 			Shows(page, p => true);
 
+			// The site's clock runs behind this machine's, so its last day, month or year may still
+			// be the one before.
 			bar[3].SendClicked();
 			Assert.Equal(new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1), viewModel.StartDate);
-			var month = Shows(page, p => Labels(p).Count == DateTime.Now.Day && Labels(p)[0] == "1");
+			var month = Shows(page, p => p.Axes[0] is CategoryAxis);
+			Assert.InRange(Labels(month).Count, DateTime.Now.Day - 1, DateTime.Now.Day);
+			Assert.Equal(Enumerable.Range(1, Labels(month).Count).Select(d => d.ToString()), Labels(month));
 			Assert.Equal("kWh", month.Axes[1].Title);
 
 			bar[4].SendClicked();
 			Assert.Equal(new DateTime(DateTime.Now.Year, 1, 1), viewModel.StartDate);
-			var year = Shows(page, p => Labels(p).Count > 0 && Labels(p)[0].EndsWith(" " + DateTime.Now.Year));
-			Assert.Equal(DateTime.Now.Month, ((ColumnSeries)year.Series[0]).Items.Count);
+			var year = Shows(page, p => p != month && p.Axes[0] is CategoryAxis);
+			Assert.InRange(((ColumnSeries)year.Series[0]).Items.Count, DateTime.Now.Month - 1, DateTime.Now.Month);
+			Assert.All(Labels(year), label => Assert.EndsWith(" " + DateTime.Now.Year, label));
 
 			bar[5].SendClicked();
 			Assert.Equal(viewModel.MinDate, viewModel.StartDate);
 			var lifetime = Shows(page, p => Labels(p).Count > 0 && Labels(p)[0] == "2014");
-			Assert.Equal(DateTime.Now.Year - 2014 + 1, Labels(lifetime).Count);
+			Assert.InRange(Labels(lifetime).Count, DateTime.Now.Year - 2014, DateTime.Now.Year - 2014 + 1);
 			Assert.True(((ColumnSeries)lifetime.Series[0]).Items[0].Value > 0);
 		}
 

@@ -87,10 +87,11 @@ namespace PowerTrackMobile.Tests
 			var viewModel = (DeviceInfoViewModel)info.BindingContext;
 			WaitFor(() => viewModel.IsLoaded, "the first images");
 
-			All<DatePicker>(info.FindByName<StackLayout>("DeviceImagesDate")).Single().Date = DateTime.Today.AddDays(-1);
-			var yesterday = DateTime.Today.AddDays(-1);
-			WaitFor(() => images.Count == 7 && Texts(((ViewCell)images[1]).View).Single() == yesterday.AddHours(18).ToString(Settings.Locale), "six images of yesterday");
-			Assert.Equal(yesterday.AddHours(17.5).ToString(Settings.Locale), Texts(((ViewCell)images[2]).View).Single());
+			// Two days back is a whole day at the site too, whatever its clock says.
+			var earlier = DateTime.Today.AddDays(-2);
+			All<DatePicker>(info.FindByName<StackLayout>("DeviceImagesDate")).Single().Date = earlier;
+			WaitFor(() => images.Count == 7 && Texts(((ViewCell)images[1]).View).Single() == earlier.AddHours(18).ToString(Settings.Locale), "six images of that day");
+			Assert.Equal(earlier.AddHours(17.5).ToString(Settings.Locale), Texts(((ViewCell)images[2]).View).Single());
 
 			info.FindByName<Picker>("NumberOfImagesPicker").SelectedIndex = 1;
 			WaitFor(() => images.Count == 11, "ten images");
