@@ -163,7 +163,7 @@ namespace PowerTrackServer
             var user = _data.Users.FirstOrDefault(u =>
                 string.Equals(u.Username, (string)body["username"], StringComparison.OrdinalIgnoreCase) &&
                 u.Password == (string)body["password"]);
-            if (user == null || string.IsNullOrEmpty((string)body["username"]))
+            if (user == null)
                 return Reply(false, 4010, "Invalid user name or password.");
 
             var sites = _data.Sites.Where(s => user.Sites.Contains(s.SiteId)).ToList();

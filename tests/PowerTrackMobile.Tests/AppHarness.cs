@@ -84,7 +84,7 @@ namespace PowerTrackMobile.Tests
 		/// </summary>
 		protected SitePage OpenSite(string siteName = "Abbott Farm")
 		{
-			var main = SignIn();
+			SignIn();
 			var list = (SiteListPage)Shown;
 			var view = list.FindByName<ListView>("SitesList");
 			WaitFor(() => view.TemplatedItems.Count > 0, "the sites");
@@ -95,7 +95,7 @@ namespace PowerTrackMobile.Tests
 					if (Texts(items[index]).Contains(siteName))
 						view.NotifyRowTapped(group, index, items[index]);
 			}
-			return (SitePage)((NavigationPage)main.Detail).CurrentPage;
+			return (SitePage)Pushed;
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace PowerTrackMobile.Tests
 		[Fact]
 		public void SiteListGroupsSearchesRefreshesAndOpensSite()
 		{
-			var main = SignIn();
+			SignIn();
 			var list = (SiteListPage)Shown;
 			var view = list.FindByName<ListView>("SitesList");
 			Func<IEnumerable<Grouping<string, SiteItemViewModel>>> groups = () => (IEnumerable<Grouping<string, SiteItemViewModel>>)view.ItemsSource;
@@ -40,7 +40,7 @@ namespace PowerTrackMobile.Tests
 
 			view.NotifyRowTapped(1, 0, Group(view, 1)[0]);
 
-			var site = Assert.IsType<SitePage>(((NavigationPage)main.Detail).CurrentPage);
+			var site = Assert.IsType<SitePage>(Pushed);
 			Assert.Equal("Abbott Farm", site.Title);
 			Assert.Equal(new[] { typeof(SiteInfoPage), typeof(DeviceListPage), typeof(ChartSelectPage), typeof(SiteWeatherPage) },
 				site.Children.Select(c => c.GetType()));
