@@ -384,7 +384,7 @@ namespace PowerTrackServer
                 for (var time = start; time <= end && time <= now; time += step)
                     points.Add(new JObject
                     {
-                        ["x"] = time.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture),
+                        ["x"] = time.ToString(culture),
                         ["y"] = devices.Sum(d => site.Power(d, chartType, time)).ToString("0.###", culture)
                     });
                 series.Add(new JObject { ["SeriesType"] = "LineSeries", ["XAxisKey"] = "x", ["YAxisKey"] = "y", ["Title"] = title, ["Points"] = points });

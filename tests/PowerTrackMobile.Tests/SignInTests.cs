@@ -1,5 +1,8 @@
+using System;
 using System.Globalization;
 using System.Linq;
+using OxyPlot.Axes;
+using OxyPlot.Series;
 using PowerTrackMobile.Utilities;
 using PowerTrackMobile.ViewModels;
 using Xamarin.Forms;
@@ -55,6 +58,16 @@ namespace PowerTrackMobile.Tests
 			var devices = (DeviceListViewModel)charts.BindingContext;
 			WaitFor(() => devices.AllCharts != null, "the chart types");
 			Assert.Contains("Producción", devices.AllCharts.Select(c => c.TranslatedChartType));
+
+			// Started again, the app keeps the language; a day after the 12th can't be read month first.
+			var info = (SiteInfoPage)OpenSite().Children[0];
+			var overview = (SiteInfoViewModel)info.BindingContext;
+			WaitFor(() => overview.IsChartLoaded, "the overview");
+			var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 20).AddMonths(-1);
+			info.FindByName<DatePicker>("ChartDatePicker").Date = day;
+			WaitFor(() => overview.DefaultPlotModel?.Axes[0].Minimum == DateTimeAxis.ToDouble(day) && overview.IsChartLoaded, "the chart of the 20th");
+			var line = (LineSeries)overview.DefaultPlotModel.Series[0];
+			Assert.Equal(DateTimeAxis.ToDouble(day), line.Points[0].X);
 		}
 
 		[Fact]
