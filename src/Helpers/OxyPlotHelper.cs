@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 using Xamarin.Forms;
@@ -296,9 +297,9 @@ namespace PowerTrackMobile.Helpers
 			newSeries.YAxisKey = seriesJson.Value<string>("YAxisKey");
 			newSeries.Title = seriesJson.Value<string>("Title");
 			// Each point's x and y are read as strings so each can be either a number or a date: a
-			// value that parses as a double is used as is, anything else goes through
-			// DateTime.Parse and DateTimeAxis conversion. For example x "2016-03-01" with y "12.5"
-			// becomes a date-based x with y 12.5.
+			// value that parses as a double with a decimal point is used as is, anything else goes
+			// through DateTime.Parse and DateTimeAxis conversion. For example x "2016-03-01" with y
+			// "12.5" becomes a date-based x with y 12.5.
 			if (seriesJson["Points"] != null) {
 				foreach (var point in seriesJson["Points"].Children())
 				{
@@ -307,8 +308,8 @@ namespace PowerTrackMobile.Helpers
 					var y = point.Value<string>("y");
 					double xnum;
 					double ynum;
-					if (Double.TryParse(x, out xnum)) {
-						if (Double.TryParse(y, out ynum)) {
+					if (Double.TryParse(x, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out xnum)) {
+						if (Double.TryParse(y, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ynum)) {
 							thisPoint = new DataPoint(xnum, ynum);
 						}
 						else {
@@ -318,7 +319,7 @@ namespace PowerTrackMobile.Helpers
 						}
 					}
 					else {
-						if (Double.TryParse(y, out ynum)) {
+						if (Double.TryParse(y, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ynum)) {
 							thisPoint = DateTimeAxis.CreateDataPoint(DateTime.Parse(x), ynum);
 						}
 						else {
@@ -341,9 +342,9 @@ namespace PowerTrackMobile.Helpers
 					var y = point.Value<string>("y");
 					double xnum;
 					double ynum;
-					if (Double.TryParse(x, out xnum))
+					if (Double.TryParse(x, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out xnum))
 					{
-						if (Double.TryParse(y, out ynum))
+						if (Double.TryParse(y, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ynum))
 						{
 							thisPoint = new DataPoint(xnum, ynum);
 						}
@@ -354,7 +355,7 @@ namespace PowerTrackMobile.Helpers
 					}
 					else
 					{
-						if (Double.TryParse(y, out ynum))
+						if (Double.TryParse(y, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ynum))
 						{
 							thisPoint = DateTimeAxis.CreateDataPoint(DateTime.Parse(x), ynum);
 						}
@@ -387,7 +388,7 @@ namespace PowerTrackMobile.Helpers
 					// value at 0.
 					var dblString = item["value"].ToString();
 					double myNum = 0;
-					double.TryParse(dblString, out myNum);
+					double.TryParse(dblString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out myNum);
 					// A missing "categoryIndex" becomes -1.
 					newSeries.Items.Add(new BarItem(myNum, item.Value<int?>("categoryIndex") ?? -1));
 				}
@@ -428,7 +429,7 @@ namespace PowerTrackMobile.Helpers
 				{
 					var dblString = item["value"].ToString();
 					double myNum = 0;
-					double.TryParse(dblString, out myNum);
+					double.TryParse(dblString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out myNum);
 					newSeries.Items.Add(new ColumnItem(myNum, item.Value<int?>("categoryIndex") ?? -1));
 				}
 			}
@@ -494,8 +495,8 @@ namespace PowerTrackMobile.Helpers
 					var y = point.Value<string>("y");
 					double xnum;
 					double ynum;
-					if (Double.TryParse(x, out xnum)) {
-						if (Double.TryParse(y, out ynum)) {
+					if (Double.TryParse(x, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out xnum)) {
+						if (Double.TryParse(y, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ynum)) {
 							thisPoint = new DataPoint(xnum, ynum);
 						}
 						else {
@@ -503,7 +504,7 @@ namespace PowerTrackMobile.Helpers
 						}
 					}
 					else {
-						if (Double.TryParse(y, out ynum)) {
+						if (Double.TryParse(y, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ynum)) {
 							thisPoint = DateTimeAxis.CreateDataPoint(DateTime.Parse(x), ynum);
 						}
 						else {

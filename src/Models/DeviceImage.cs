@@ -2,6 +2,7 @@ namespace PowerTrackMobile.Models
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
 
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
@@ -49,10 +50,10 @@ namespace PowerTrackMobile.Models
             // Expects both "Dataset" and "table" to exist; a missing key makes the indexer return
             // null and ToString throws.
             string imageJSON = jsonObject["Dataset"]["table"].ToString();
-            // The converter makes date strings in this month-first, 12-hour form parse; "3/7/2016
-            // 2:05:09 PM" becomes 7 March 2016 14:05:09.
+            // The converter makes date strings in this month-first, 12-hour form parse in any app
+            // culture; "3/7/2016 2:05:09 PM" becomes 7 March 2016 14:05:09.
             Images = JsonConvert.DeserializeObject<IList<DeviceImage>>(imageJSON,
-                                                    new IsoDateTimeConverter { DateTimeFormat = "M/d/yyyy h:mm:ss tt" });
+                                                    new IsoDateTimeConverter { DateTimeFormat = "M/d/yyyy h:mm:ss tt", Culture = CultureInfo.InvariantCulture });
         }
     }
 }

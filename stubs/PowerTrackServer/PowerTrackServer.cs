@@ -2,8 +2,9 @@
 // be had here. It answers each endpoint the client calls, computing every reply from the request
 // and its data: HTTP 200 with OK, Code (2000 success, 4010 bad login, 4040 unknown site, device
 // or alert), result and description, as JSON sent as text/plain. Dates and numbers are written in
-// the culture that the request's "lang" names. It also takes analytics posts (/track, /engage)
-// and serves blank images.
+// the culture that the request's "lang" names, except chart values, written with a decimal point,
+// and image times, written month first with AM or PM. It also takes analytics posts (/track,
+// /engage) and serves blank images.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -191,7 +192,7 @@ namespace PowerTrackServer
             switch (path)
             {
                 case "/api/deviceinfo": return DeviceInfo(device);
-                case "/api/deviceimages": return DeviceImages(site, device, body, culture, baseUrl);
+                case "/api/deviceimages": return DeviceImages(site, device, body, baseUrl);
                 case "/api/chart": return Chart(site, device, query, culture);
             }
             return Reply(false, 4040, "Unknown request.");
@@ -332,7 +333,7 @@ namespace PowerTrackServer
         /// A camera takes a picture every half hour from 06:00 to 18:00; the pictures of the asked
         /// day up to now, newest first, at most qty.
         /// </summary>
-        static JObject DeviceImages(Site site, Device device, JObject body, CultureInfo culture, string baseUrl)
+        static JObject DeviceImages(Site site, Device device, JObject body, string baseUrl)
         {
             var day = new DateTime((int)body["ryear"], (int)body["rmonth"], (int)body["rday"]);
             var times = new List<DateTime>();
@@ -348,7 +349,7 @@ namespace PowerTrackServer
                 ["table"] = new JArray(times.Take(quantity).Select(t => new JObject
                 {
                     ["fileid"] = t.ToString("yyyyMMddHHmm", CultureInfo.InvariantCulture),
-                    ["filedatetime"] = t.ToString("M/d/yyyy h:mm:ss tt", culture),
+                    ["filedatetime"] = t.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture),
                     ["imgurl"] = baseUrl + "images/" + site.SiteId + "/" + device.HardwareId + "/" + t.ToString("yyyyMMddHHmm", CultureInfo.InvariantCulture) + ".png"
                 }))
             };
@@ -385,7 +386,7 @@ namespace PowerTrackServer
                     points.Add(new JObject
                     {
                         ["x"] = time.ToString(culture),
-                        ["y"] = devices.Sum(d => site.Power(d, chartType, time)).ToString("0.###", culture)
+                        ["y"] = devices.Sum(d => site.Power(d, chartType, time)).ToString("0.###", CultureInfo.InvariantCulture)
                     });
                 series.Add(new JObject { ["SeriesType"] = "LineSeries", ["XAxisKey"] = "x", ["YAxisKey"] = "y", ["Title"] = title, ["Points"] = points });
             }
@@ -410,7 +411,7 @@ namespace PowerTrackServer
                     double energy = 0;
                     for (var d = periods[i].Item2 < site.OpDate ? site.OpDate : periods[i].Item2; d < periods[i].Item3 && d <= now; d = d.AddDays(1))
                         energy += devices.Sum(dev => site.Energy(dev, chartType, d, now));
-                    items.Add(new JObject { ["value"] = energy.ToString("0.#", culture), ["categoryIndex"] = i });
+                    items.Add(new JObject { ["value"] = energy.ToString("0.#", CultureInfo.InvariantCulture), ["categoryIndex"] = i });
                 }
                 series.Add(new JObject { ["SeriesType"] = "ColumnSeries", ["XAxisKey"] = "x", ["YAxisKey"] = "y", ["Title"] = title, ["Items"] = items });
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using PowerTrackMobile.Utilities;
 using PowerTrackMobile.ViewModels;
@@ -79,6 +80,7 @@ namespace PowerTrackMobile.Tests
 		[Fact]
 		public void CameraImagesFollowDateAndCount()
 		{
+			Settings.Locale = new CultureInfo("es-ES");
 			OpenDeviceList();
 			devices.NotifyRowTapped(IndexOf("Site Camera"), devices.TemplatedItems[IndexOf("Site Camera")]);
 			var info = (DeviceInfoPage)Pushed;

@@ -74,5 +74,16 @@ namespace PowerTrackMobile.Tests
 			}, ((LineSeries)plot.Series[0]).Points);
 			Assert.Equal(DateTimeAxis.ToDouble(new DateTime(2016, 3, 1)), plot.Axes[0].Minimum);
 		}
+
+		[Fact]
+		public void NumbersHaveDecimalPointsWhateverTheCulture()
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("es-ES");
+			var plot = Plot(Axis("CategoryAxis", "Bottom", true),
+				"{ 'SeriesType': 'LineSeries', 'Points': [ { 'x': '1.5', 'y': '12.5' } ] }, { 'SeriesType': 'ColumnSeries', 'Items': [ { 'value': '2.5', 'categoryIndex': 0 } ] }");
+
+			Assert.Equal(new DataPoint(1.5, 12.5), ((LineSeries)plot.Series[0]).Points.Single());
+			Assert.Equal(2.5, ((ColumnSeries)plot.Series[1]).Items.Single().Value);
+		}
 	}
 }
