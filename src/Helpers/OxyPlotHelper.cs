@@ -164,9 +164,7 @@ namespace PowerTrackMobile.Helpers
 			#region Normal Axis Stuff
 			newAxis.Key = axisJson.Value<string>("Key");
 			newAxis.Title = axisJson.Value<string>("Title");
-			// Unlike the other axis builders, Position is read here through Json.NET conversion
-			// rather than Enum.Parse.
-			newAxis.Position = axisJson.Value<AxisPosition>("Position");
+			newAxis.Position = (AxisPosition)Enum.Parse(typeof(AxisPosition), axisJson.Value<string>("Position"));
 			newAxis.IsAxisVisible = axisJson.Value<bool>("IsAxisVisible");
 			#endregion Normal Axis Stuff
 			return newAxis;
@@ -174,8 +172,13 @@ namespace PowerTrackMobile.Helpers
 
 		private static DateTimeAxis MakeDateTimeAxis(JToken axisJson) {
 			DateTimeAxis newAxis = new DateTimeAxis();
-			newAxis.Minimum = DateTimeAxis.ToDouble(axisJson.Value<DateTime>("Minimum"));
-			newAxis.Maximum = DateTimeAxis.ToDouble(axisJson.Value<DateTime>("Maximum"));
+			// As on the linear axis, a missing bound is left for OxyPlot to fit to the data.
+			if (axisJson.Value<DateTime?>("Minimum") != null) {
+				newAxis.Minimum = DateTimeAxis.ToDouble(axisJson.Value<DateTime>("Minimum"));
+			}
+			if (axisJson.Value<DateTime?>("Maximum") != null) {
+				newAxis.Maximum = DateTimeAxis.ToDouble(axisJson.Value<DateTime>("Maximum"));
+			}
 			#region Normal Axis Stuff
 			newAxis.Key = axisJson.Value<string>("Key");
 			newAxis.Title = axisJson.Value<string>("Title");
@@ -187,8 +190,12 @@ namespace PowerTrackMobile.Helpers
 
 		private static TimeSpanAxis MakeTimeSpanAxis(JToken axisJson) {
 			TimeSpanAxis newAxis = new TimeSpanAxis();
-			newAxis.Minimum = TimeSpanAxis.ToDouble(axisJson.Value<TimeSpan>("Minimum"));
-			newAxis.Maximum = TimeSpanAxis.ToDouble(axisJson.Value<TimeSpan>("Maximum"));
+			if (axisJson.Value<TimeSpan?>("Minimum") != null) {
+				newAxis.Minimum = TimeSpanAxis.ToDouble(axisJson.Value<TimeSpan>("Minimum"));
+			}
+			if (axisJson.Value<TimeSpan?>("Maximum") != null) {
+				newAxis.Maximum = TimeSpanAxis.ToDouble(axisJson.Value<TimeSpan>("Maximum"));
+			}
 			#region Normal Axis Stuff
 			newAxis.Key = axisJson.Value<string>("Key");
 			newAxis.Title = axisJson.Value<string>("Title");

@@ -85,5 +85,18 @@ namespace PowerTrackMobile.Tests
 			Assert.Equal(new DataPoint(1.5, 12.5), ((LineSeries)plot.Series[0]).Points.Single());
 			Assert.Equal(2.5, ((ColumnSeries)plot.Series[1]).Items.Single().Value);
 		}
+
+		[Fact]
+		public void AxesReadEveryPositionAndLeaveMissingBoundsToTheData()
+		{
+			var plot = Plot(string.Join(",",
+				Axis("DateTimeAxis", "Bottom", true),
+				Axis("TimeSpanAxis", "Top", true),
+				Axis("LogarithmicAxis", "Left", true),
+				Axis("LinearAxis", "Right", true)), Line);
+
+			Assert.Equal(new[] { AxisPosition.Bottom, AxisPosition.Top, AxisPosition.Left, AxisPosition.Right }, plot.Axes.Select(a => a.Position));
+			Assert.All(plot.Axes.Take(2), a => Assert.True(double.IsNaN(a.Minimum) && double.IsNaN(a.Maximum)));
+		}
 	}
 }
