@@ -39,11 +39,10 @@ namespace PowerTrackMobile.Models
         [JsonConverter(typeof(IsoDateTimeConverter), "dddd, MMMM dd, yyyy h:mm tt")]
         public DateTime SiteLastUpdate { get; set; }
         /// <summary>
-        /// "hh" is 12-hour, so "2016-03-07 02:00:00" reads as 2 AM and an hour over 12 fails to
-        /// parse.
+        /// "HH" is 24-hour, so "2016-03-07 14:00:00" reads as 2 PM.
         /// </summary>
         [JsonProperty(PropertyName = "sitetimelastupdate")]
-        [JsonConverter(typeof(IsoDateTimeConverter), "yyyy-MM-dd hh:mm:ss")]
+        [JsonConverter(typeof(IsoDateTimeConverter), "yyyy-MM-dd HH:mm:ss")]
         public DateTime SiteTimeLastUpdate { get; set; }
         [JsonProperty(PropertyName = "sitelastupload")]
         [JsonConverter(typeof(IsoDateTimeConverter), "dddd, MMMM dd, yyyy h:mm tt")]
@@ -159,10 +158,10 @@ namespace PowerTrackMobile.Models
                         SiteLastUpdate = resultTime;
                         break;
                     case "sitetimelastupdate":
-                        // Same 12-hour pattern as the attribute above; parsing uses the current
+                        // Same 24-hour pattern as the attribute above; parsing uses the current
                         // culture's separators.
                         DateTime.TryParseExact(jsonitem["Value"].ToString(),
-                            "yyyy-MM-dd hh:mm:ss",
+                            "yyyy-MM-dd HH:mm:ss",
                             CultureInfo.CurrentCulture,
                             DateTimeStyles.None,
                             out resultTime);
