@@ -275,7 +275,7 @@ namespace PowerTrackMobile.ViewModels
       // A month view in the current month starts on the first of the month unless it already does.
       if (durationSelected.ToLower().Equals("month"))
       {
-        if (StartDate.Month == now.Month && StartDate.Day != 1)
+        if (StartDate.Year == now.Year && StartDate.Month == now.Month && StartDate.Day != 1)
         {
           StartDate = new DateTime(now.Year, now.Month, 1);
           return;

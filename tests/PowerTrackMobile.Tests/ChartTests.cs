@@ -128,6 +128,15 @@ namespace PowerTrackMobile.Tests
 			var lifetime = Shows(page, p => Labels(p).Count > 0 && Labels(p)[0] == "2014");
 			Assert.InRange(Labels(lifetime).Count, DateTime.Now.Year - 2014, DateTime.Now.Year - 2014 + 1);
 			Assert.True(((ColumnSeries)lifetime.Series[0]).Items[0].Value > 0);
+
+			// A month view of this month in an earlier year keeps its start.
+			var lastYear = new DateTime(DateTime.Now.Year - 1, DateTime.Now.Month, 15);
+			page.FindByName<DatePicker>("StartDatePicker").Date = lastYear;
+			Shows(page, p => p != lifetime);
+			bar[3].SendClicked();
+			Assert.Equal(lastYear, viewModel.StartDate);
+			var earlier = Shows(page, p => Labels(p).Count > 0 && Labels(p)[0] == "15");
+			Assert.Equal(DateTime.DaysInMonth(lastYear.Year, lastYear.Month), Labels(earlier).Count);
 		}
 
 		[Fact]
