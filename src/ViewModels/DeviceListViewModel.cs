@@ -81,7 +81,8 @@ namespace PowerTrackMobile.ViewModels
 				var siteListResponse = await PowerTrackService.GetSiteDeviceListAsync(Settings.Username, Settings.Password, _siteID);
 
 				//Sets the device list to the response data, then bundles each of the devices into a view model instance
-				_deviceList = siteListResponse.Data;
+				// A missing reply gives an empty device list.
+				_deviceList = siteListResponse.Data ?? new DeviceList();
 				_searchableDevices = new List<DeviceItemViewModel>();
 
 				var charts = new List<DeviceSupportedChartItem>();

@@ -248,7 +248,8 @@ namespace PowerTrackMobile.ViewModels
 				//Try to get the site info based on the siteid that was sent over
 				var getinforesp = await PowerTrackService.GetSiteInfoAsync(Settings.Username, Settings.Password, SiteID);
 
-				_siteInfo = getinforesp.Data;
+				// A missing reply gives an empty SiteInfo, as shown while loading.
+				_siteInfo = getinforesp.Data ?? new SiteInfo();
 
 				//Sets the site id on the view model to the object that was passed in
 				this.SiteID = SiteID;

@@ -68,7 +68,8 @@ namespace PowerTrackMobile.ViewModels
                 var getlistresp = await PowerTrackService.GetWeatherListAsync(Settings.Username, Settings.Password, SiteID);
 
                 //Sets the weather list to the response data, then bundles each of the weather items into a view model instance
-                _siteWeather = getlistresp.Data;
+                // A missing reply gives an empty weather list.
+                _siteWeather = getlistresp.Data ?? new WeatherList();
 
                 _weatherItems = new ObservableCollection<WeatherItemViewModel>();
 

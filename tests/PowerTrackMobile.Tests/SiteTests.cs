@@ -81,6 +81,22 @@ namespace PowerTrackMobile.Tests
 		}
 
 		[Fact]
+		public void SiteOpenedWhileServerIsDownShowsEmptyTabs()
+		{
+			SignIn();
+			var view = ((SiteListPage)Shown).FindByName<ListView>("SitesList");
+			WaitFor(() => view.TemplatedItems.Count > 0, "the sites");
+			Server.Dispose();
+			view.NotifyRowTapped(1, 0, Group(view, 1)[0]);
+
+			var site = (SitePage)Pushed;
+			WaitFor(() => site.Children.All(tab => ((BaseViewModel)tab.BindingContext).IsLoaded), "the site's tabs");
+			Assert.Equal(string.Empty, site.Children[0].FindByName<Label>("PowerNowLabel").Text);
+			Assert.Empty(All<ListView>(site.Children[1]).Single().TemplatedItems);
+			Assert.Empty(site.Children[3].FindByName<ListView>("WeatherList").TemplatedItems);
+		}
+
+		[Fact]
 		public void WeatherShowsTemperaturesInChosenUnits()
 		{
 			Settings.TemperatureUnits = "F";
