@@ -42,8 +42,9 @@ namespace PowerTrackMobile
                 Detail = new NavigationPage((Page)Activator.CreateInstance(item.TargetType));
                 ((ListView)sender).SelectedItem = null;
                 // Hides the menu after navigating; in split landscape layout the menu stays
-                // visible anyway.
-                IsPresented = false;
+                // visible, and the platform lets no one change IsPresented.
+                if (((IMasterDetailPageController)this).CanChangeIsPresented)
+                    IsPresented = false;
             }
         }
 
