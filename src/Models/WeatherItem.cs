@@ -30,6 +30,6 @@ namespace PowerTrackMobile.Models
         public DateTime DayOfWeather { get; set; }
         
         //if the current day is equal to the day you are trying to extract, return today
-        public Boolean IsCurrent { get { return DayOfWeather.Day == DateTime.Now.Day; } }
+        public Boolean IsCurrent { get { return DayOfWeather.Date == DateTime.Now.Date; } }
     };
 }

@@ -404,10 +404,10 @@ namespace PowerTrackMobile.Services
 					chartInfoResponse.Data = null;
 				}
 
-				chartInfoResponse.OK = true;
+				chartInfoResponse.OK = responseObject["OK"].ToObject<bool> ();
 				chartInfoResponse.Result = responseObject["result"].ToString();
 				chartInfoResponse.Description = responseObject["description"].ToString();
-				chartInfoResponse.Code = 0;
+				chartInfoResponse.Code = responseObject["Code"].ToObject<int>();
 
 				return chartInfoResponse;
 			}
@@ -446,7 +446,7 @@ namespace PowerTrackMobile.Services
 
 				JObject responseObject = JObject.Parse(body);
 
-				return new ResponseObject<bool>() {OK = responseObject["OK"].ToObject<bool>(), Result = responseObject["result"].ToString(), Description = responseObject["description"].ToString(), Code = responseObject["Code"].ToObject<int>(), Data = true};
+				return new ResponseObject<bool>() {OK = responseObject["OK"].ToObject<bool>(), Result = responseObject["result"].ToString(), Description = responseObject["description"].ToString(), Code = responseObject["Code"].ToObject<int>(), Data = responseObject["OK"].ToObject<bool>()};
 			}
 		}
 		/// <summary>

@@ -196,6 +196,7 @@ namespace PowerTrackMobile.ViewModels
 				LoggedIn = false;
 				Password = string.Empty;
 				Settings.Password = string.Empty;
+				ErrorMessage = Localization.AppResources.LoginError;
 			}
 			finally {
 				Global.MixpanelClient.TrackAsync("Login Attempt", new {

@@ -263,6 +263,7 @@ namespace PowerTrackMobile.ViewModels
                         throw new Exception();
 
                     DefaultPlotModel = getChart.Data;                  
+                    ChartType = "Production";
 
                 }
                 //If not, Get the Performance Chart
@@ -270,6 +271,7 @@ namespace PowerTrackMobile.ViewModels
                 {
                     var getChart = await PowerTrackService.GetChartInfoAsync("Performance", ChartDate.Day, ChartDate.Month, ChartDate.Year, "day", SiteID, "", Settings.Username, Settings.Password);
                     DefaultPlotModel = getChart.Data;
+                    ChartType = "Performance";
                 }
 			
 				OnPropertyChanged(String.Empty);

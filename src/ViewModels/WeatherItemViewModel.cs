@@ -17,7 +17,7 @@ namespace PowerTrackMobile.ViewModels
 					var stringBuilder = new StringBuilder (AppResources.CurrentTemperaturePrefix);
 
 					if (Settings.TemperatureUnits.Equals ("C")) {
-						stringBuilder.Append (((_weatherItem.CurrentTemperature - 32) * (5.0 / 9.0)).ToString ());
+						stringBuilder.Append (Math.Round ((_weatherItem.CurrentTemperature.Value - 32) * (5.0 / 9.0)).ToString ());
 						stringBuilder.Append (AppResources.CelsiusSuffix);
 					} else if (Settings.TemperatureUnits.Equals ("F")) {
 						stringBuilder.Append (_weatherItem.CurrentTemperature.ToString ());
@@ -35,7 +35,7 @@ namespace PowerTrackMobile.ViewModels
 				var stringBuilder = new StringBuilder (AppResources.LowTemperaturePrefix);
 
 				if (Settings.TemperatureUnits.Equals ("C")) {
-					stringBuilder.Append (((_weatherItem.LowTemperature - 32) * (5.0/9.0)).ToString ());
+					stringBuilder.Append (Math.Round ((_weatherItem.LowTemperature - 32) * (5.0/9.0)).ToString ());
 					stringBuilder.Append (AppResources.CelsiusSuffix);
 				} else if (Settings.TemperatureUnits.Equals ("F")) {
 					stringBuilder.Append (_weatherItem.LowTemperature.ToString ());
@@ -51,7 +51,7 @@ namespace PowerTrackMobile.ViewModels
 				var stringBuilder = new StringBuilder (AppResources.HighTemperaturePrefix);
 
 				if (Settings.TemperatureUnits.Equals ("C")) {
-					stringBuilder.Append (((_weatherItem.HighTemperature - 32) * (5.0/9.0)).ToString ());
+					stringBuilder.Append (Math.Round ((_weatherItem.HighTemperature - 32) * (5.0/9.0)).ToString ());
 					stringBuilder.Append (AppResources.CelsiusSuffix);
 				} else if (Settings.TemperatureUnits.Equals ("F")) {
 					stringBuilder.Append (_weatherItem.HighTemperature.ToString ());

@@ -113,8 +113,7 @@ namespace PowerTrackMobile.Tests
 			Settings.TemperatureUnits = "C";
 			view = new SiteWeatherPage("101").FindByName<ListView>("WeatherList");
 			WaitFor(() => view.TemplatedItems.Count == 5, "the forecast in Celsius");
-			Assert.Equal(new[] { "Now: 11.11", "High: 14.44", "Low: -1.11" }, Texts(view.TemplatedItems[0]).Skip(2).Select(t => t.Substring(0, t.IndexOf('.') + 3)));
-			Assert.All(Texts(view.TemplatedItems[0]).Skip(2), t => Assert.EndsWith(" °C", t));
+			Assert.Equal(new[] { "Now: 11 °C", "High: 14 °C", "Low: -1 °C" }, Texts(view.TemplatedItems[0]).Skip(2));
 		}
 	}
 }
