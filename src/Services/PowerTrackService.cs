@@ -221,21 +221,21 @@ namespace PowerTrackMobile.Services
 
 				JObject responseObject = JObject.Parse(body);
 
-				ResponseObject<DeviceList> weatherListResponse = new ResponseObject<DeviceList>();
+				ResponseObject<DeviceList> deviceListResponse = new ResponseObject<DeviceList>();
 
 				try {
 					DeviceList data = new DeviceList(responseObject);
-					weatherListResponse.Data = data;
+					deviceListResponse.Data = data;
 				} catch (Exception) {
-					weatherListResponse.Data = null;
+					deviceListResponse.Data = null;
 				}
 
-				weatherListResponse.OK = responseObject["OK"].ToObject<bool> ();
-				weatherListResponse.Result = responseObject["result"].ToString();
-				weatherListResponse.Description = responseObject["description"].ToString();
-				weatherListResponse.Code = responseObject["Code"].ToObject<int>();
+				deviceListResponse.OK = responseObject["OK"].ToObject<bool> ();
+				deviceListResponse.Result = responseObject["result"].ToString();
+				deviceListResponse.Description = responseObject["description"].ToString();
+				deviceListResponse.Code = responseObject["Code"].ToObject<int>();
 
-				return weatherListResponse;
+				return deviceListResponse;
 			}
 		}
 
@@ -269,21 +269,21 @@ namespace PowerTrackMobile.Services
 
 				JObject responseObject = JObject.Parse(body);
 
-				ResponseObject<DeviceInfo> weatherListResponse = new ResponseObject<DeviceInfo>();
+				ResponseObject<DeviceInfo> deviceInfoResponse = new ResponseObject<DeviceInfo>();
 
 				try {
 					DeviceInfo data = new DeviceInfo(responseObject);
-					weatherListResponse.Data = data;
+					deviceInfoResponse.Data = data;
 				} catch {
-					weatherListResponse.Data = null;
+					deviceInfoResponse.Data = null;
 				}
 
-				weatherListResponse.OK = responseObject["OK"].ToObject<bool> ();
-				weatherListResponse.Result = responseObject["result"].ToString();
-				weatherListResponse.Description = responseObject["description"].ToString();
-				weatherListResponse.Code = responseObject["Code"].ToObject<int>();
+				deviceInfoResponse.OK = responseObject["OK"].ToObject<bool> ();
+				deviceInfoResponse.Result = responseObject["result"].ToString();
+				deviceInfoResponse.Description = responseObject["description"].ToString();
+				deviceInfoResponse.Code = responseObject["Code"].ToObject<int>();
 
-				return weatherListResponse;
+				return deviceInfoResponse;
 			}
 		}
 		public static async Task<ResponseObject<DeviceImages>> GetSiteDeviceImagesAsync(string username, string password, string siteid, string deviceid, int quantity, int year, int month, int day)
@@ -322,21 +322,21 @@ namespace PowerTrackMobile.Services
 
 				JObject responseObject = JObject.Parse(body);
 
-				ResponseObject<DeviceImages> weatherListResponse = new ResponseObject<DeviceImages>();
+				ResponseObject<DeviceImages> deviceImagesResponse = new ResponseObject<DeviceImages>();
 
 				try {
 					DeviceImages data = new DeviceImages(responseObject);
-					weatherListResponse.Data = data;
+					deviceImagesResponse.Data = data;
 				} catch (Exception){
-					weatherListResponse.Data = null;
+					deviceImagesResponse.Data = null;
 				}
 
-				weatherListResponse.OK = responseObject["OK"].ToObject<bool> ();
-				weatherListResponse.Result = responseObject["result"].ToString();
-				weatherListResponse.Description = responseObject["description"].ToString();
-				weatherListResponse.Code = responseObject["Code"].ToObject<int>();
+				deviceImagesResponse.OK = responseObject["OK"].ToObject<bool> ();
+				deviceImagesResponse.Result = responseObject["result"].ToString();
+				deviceImagesResponse.Description = responseObject["description"].ToString();
+				deviceImagesResponse.Code = responseObject["Code"].ToObject<int>();
 
-				return weatherListResponse;
+				return deviceImagesResponse;
 			}
 		}
 		/// <summary>

@@ -78,11 +78,11 @@ namespace PowerTrackMobile.ViewModels
 			IsLoading = true;
 			try
 			{
-				var siteListResponse = await PowerTrackService.GetSiteDeviceListAsync(Settings.Username, Settings.Password, _siteID);
+				var deviceListResponse = await PowerTrackService.GetSiteDeviceListAsync(Settings.Username, Settings.Password, _siteID);
 
 				//Sets the device list to the response data, then bundles each of the devices into a view model instance
 				// A missing reply gives an empty device list.
-				_deviceList = siteListResponse.Data ?? new DeviceList();
+				_deviceList = deviceListResponse.Data ?? new DeviceList();
 				_searchableDevices = new List<DeviceItemViewModel>();
 
 				var charts = new List<DeviceSupportedChartItem>();
