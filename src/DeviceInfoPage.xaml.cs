@@ -294,11 +294,11 @@ namespace PowerTrackMobile
 
                 // One image per 200 units of width beyond the first 200, never fewer than one.
                 // Width 300 gives 1 + 100/200 = 1, width 400 gives 2, width 800 gives 4.
-                int temp = Math.Max(1, 1 + ((int)width - 200) / 200);
+                int newImagesPerRow = Math.Max(1, 1 + ((int)width - 200) / 200);
                 // The images are rebuilt only when the per-row count changes, since every rebuild
                 // creates new Image controls that load again from their URLs.
-                if (imagesPerRow != temp) {
-                    imagesPerRow = temp;
+                if (imagesPerRow != newImagesPerRow) {
+                    imagesPerRow = newImagesPerRow;
                     UpdateDeviceImages(BindingContext as DeviceInfoViewModel);
                 }
 

@@ -27,7 +27,7 @@ namespace PowerTrackMobile.Helpers
 		/// </summary>
 		public static PlotModel SetUpPlot(JObject jsonResponse) {
 			
-			PlotModel plotModel1 = new PlotModel();
+			PlotModel plotModel = new PlotModel();
 			// Any exception while reading axes is swallowed; axes added before the failure stay on
 			// the model and the rest are skipped.
 			try
@@ -38,7 +38,7 @@ namespace PowerTrackMobile.Helpers
 					if (newAxis != null)
 					{
 						// If there are existing axes already added to the chart with the same position & visibility, increase its tier value.
-						int tierIncrement = plotModel1.Axes.Count(p => p.Position == newAxis.Position && p.IsAxisVisible);
+						int tierIncrement = plotModel.Axes.Count(p => p.Position == newAxis.Position && p.IsAxisVisible);
 							
 						// Hidden axes never get a tier, so they do not push visible axes outward.
 						if (tierIncrement > 0 && newAxis.IsAxisVisible)
@@ -46,7 +46,7 @@ namespace PowerTrackMobile.Helpers
 							newAxis.PositionTier = tierIncrement;
 						}
 
-						plotModel1.Axes.Add(newAxis);
+						plotModel.Axes.Add(newAxis);
 					}
 				}
 			}
@@ -59,20 +59,20 @@ namespace PowerTrackMobile.Helpers
 				foreach (JToken singleIncomingSeries in jsonResponse["DataSet"]["ChartSeries"].Children().ToList()) {
 					Series newSeries = MakeSeries(singleIncomingSeries);
 					if (newSeries != null) {
-						plotModel1.Series.Add(newSeries);
+						plotModel.Series.Add(newSeries);
 					}
 				}
 			}
 			catch { }
-			plotModel1.LegendPosition = LegendPosition.TopCenter;
-			plotModel1.LegendPlacement = LegendPlacement.Inside;
-			plotModel1.LegendBackground = OxyColor.FromRgb(255, 255, 255);
+			plotModel.LegendPosition = LegendPosition.TopCenter;
+			plotModel.LegendPlacement = LegendPlacement.Inside;
+			plotModel.LegendBackground = OxyColors.White;
 			// Legend visibility follows the app-wide setting each time a model is built.
-			plotModel1.IsLegendVisible = Global.IsLegendOn;
+			plotModel.IsLegendVisible = Global.IsLegendOn;
 
 			// A model with axes but no series, or series but no axes, is discarded.
-			if (plotModel1.Axes.Count > 0 && plotModel1.Series.Count > 0) {
-				return plotModel1;
+			if (plotModel.Axes.Count > 0 && plotModel.Series.Count > 0) {
+				return plotModel;
 			}
 			else
 			{
